@@ -162,7 +162,7 @@ namespace GameFinder
         {
             base.Draw(gameTime);
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             Rectangle safeRect = ScreenManager.GraphicsDevice.Viewport.TitleSafeArea;
             Rectangle drawRect = new Rectangle(safeRect.Right - 600, safeRect.Y, 600, 400);
             DrawOutlinedBox(spriteBatch, blank, drawRect, 2, 6, Color.CornflowerBlue, Color.Black);

@@ -76,7 +76,7 @@ namespace GameFinder
 
             // No blending, so the texture overwrites whatever is already in the frame, including
             // its own alpha.
-            spriteBatch.Begin(SpriteBlendMode.None);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque);
 
             spriteBatch.Draw(backgroundTexture,fullscreen,
                              new Color(fade,fade,fade));

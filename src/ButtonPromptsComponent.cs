@@ -279,7 +279,7 @@ namespace GameFinder {
                     if (ContentHasLoaded) {
                         if (spriteBatch != null) {
                             // Each prompt gets its own Begin/End pair.
-                            spriteBatch.Begin();
+                            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                             spriteBatch.Draw(b.texture, rect, new Color(Color.White, b.Alpha));
                             // The text starts where the icon ends, on the same top line.
                             spriteBatch.DrawString(b.font, b.text, new Vector2(rectangleCoord.X + b.size.X, rectangleCoord.Y), new Color(Color.White, b.Alpha));

@@ -496,10 +496,9 @@ namespace GameFinder
                 // reuse it whatever device they pass.
                 if (effect == null)
                 {
-                    effect = new BasicEffect(graphicsDevice, null);
+                    effect = new BasicEffect(graphicsDevice);
                     effect.VertexColorEnabled = true;
                     effect.LightingEnabled = false;
-                    vertDecl = new VertexDeclaration(graphicsDevice, VertexPositionColor.VertexElements);
                 }
 
                 Vector3[] corners = box.GetCorners();
@@ -509,28 +508,20 @@ namespace GameFinder
                     verts[i].Color = color;
                 }
 
-                // XNA 3 needs the vertex declaration set on the device before
-                // DrawUserIndexedPrimitives.
-                graphicsDevice.VertexDeclaration = vertDecl;
                 // World stays at its identity default, so the corners are drawn as world
                 // coordinates.
                 effect.View = view;
                 effect.Projection = projection;
 
-                effect.Begin();
                 foreach (EffectPass pass in effect.CurrentTechnique.Passes)
                 {
-                    pass.Begin();
+                    pass.Apply();
                     // 24 indices in pairs make 12 lines.
                     graphicsDevice.DrawUserIndexedPrimitives(PrimitiveType.LineList, verts, 0, 8, indices, 0, indices.Length / 2);
-                    pass.End();
                 }
-
-                effect.End();
             }
 
             static BasicEffect effect;
-            static VertexDeclaration vertDecl;
         }
 
 

@@ -299,7 +299,7 @@ namespace GameFinder
             Rectangle safeRect = ScreenManager.GraphicsDevice.Viewport.TitleSafeArea;
 
             SpriteBatch sp = ScreenManager.SpriteBatch;
-            sp.Begin();
+            sp.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             foreach (TextLine tl in this.TextList)
             {

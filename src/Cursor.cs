@@ -46,7 +46,7 @@ namespace GameFinder {
         }
         
         public override void Draw(GameTime gameTime) {
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             spriteBatch.Draw(cursorTexture, Position, null, Color.White, 0f, textureCenter, 1f, SpriteEffects.None, 0f);
             spriteBatch.End();
             base.Draw(gameTime);

@@ -13,6 +13,9 @@ namespace GameFinder
     /// </summary>
     public class Environment
     {
+        // The room class hides System.Environment in this namespace; the code's TickCount reads pass through.
+        public static int TickCount { get { return System.Environment.TickCount; } }
+
         Model cube;
 
         Texture2D floorTex;

@@ -474,7 +474,7 @@ namespace GameFinder
 
             foreach (MenuItem mi in menuItems)
             {
-                if (mi.menuItemTag == MenuItemTag.Genres)
+                if (mi.menuItemTag == MenuItemTag.Genre)
                 {
                     if (mi.Enabled)
                     {
@@ -731,7 +731,7 @@ namespace GameFinder
 
             SpriteBatch spriteBatch = this.ScreenManager.SpriteBatch;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             
             #region Outline
             DrawOutlinedBox(spriteBatch, blank, screenRect, 3, 6, Color.CornflowerBlue, Color.White);

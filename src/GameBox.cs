@@ -193,7 +193,7 @@ namespace GameFinder
             GameBoxList = new List<GameBox>();
 
             //load the gamedata list file
-            FileStream gameDataFile = File.OpenRead(content.RootDirectory + "\\RSSGameData\\gamedatalist.gdl");
+            Stream gameDataFile = TitleContainer.OpenStream(content.RootDirectory + "\\RSSGameData\\gamedatalist.gdl");
             BinaryReader binaryReader = new BinaryReader(gameDataFile);
             // The file is a game count followed by fixed-order records. The reads below have to
             // stay in exactly this field order, because a change shifts every later field.
@@ -663,25 +663,18 @@ namespace GameFinder
             int width = 600;
             int height = 800;
 
-            // The render target size has to match the depth buffer, so a depth buffer of the same
-            // size is swapped in while rendering.
-            var newDepthBuffer = new DepthStencilBuffer(graphicsDevice, width, height, graphicsDevice.DepthStencilBuffer.Format);
-            var oldDepthBuffer = graphicsDevice.DepthStencilBuffer;
-
-            graphicsDevice.DepthStencilBuffer = newDepthBuffer;
-            
             // Initialize the render	target
-            var newRenderTarget = new RenderTarget2D(graphicsDevice, width, height, 1, graphicsDevice.DisplayMode.Format, graphicsDevice.PresentationParameters.MultiSampleType, graphicsDevice.PresentationParameters.MultiSampleQuality);
+            var newRenderTarget = new RenderTarget2D(graphicsDevice, width, height, false, SurfaceFormat.Color, DepthFormat.Depth24Stencil8);
 
             // Get the current render target
-            RenderTarget lastRenderTarget = graphicsDevice.GetRenderTarget(0);
+            RenderTargetBinding[] lastRenderTarget = graphicsDevice.GetRenderTargets();
 
             // Change the current render target
-            graphicsDevice.SetRenderTarget(0, newRenderTarget);
+            graphicsDevice.SetRenderTarget(newRenderTarget);
 
             graphicsDevice.Clear(ClearOptions.Target, Color.Black, 0, 0);            
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             CurDrawDescPos = 0;
 
@@ -724,29 +717,26 @@ namespace GameFinder
 
             spriteBatch.End();
 
-            graphicsDevice.SetRenderTarget(0, lastRenderTarget as RenderTarget2D);
-            descriptionTexture = newRenderTarget.GetTexture();
+            graphicsDevice.SetRenderTargets(lastRenderTarget);
+            descriptionTexture = newRenderTarget;
 
-            // A second pass draws the finished text mirrored into the same target. Texture
-            // coordinates on the box mesh appear reversed, and the flip makes the text read
-            // correctly.
-            graphicsDevice.SetRenderTarget(0, newRenderTarget);
+            // A second pass draws the finished text mirrored into a second target, as a target
+            // cannot be drawn into itself. Texture coordinates on the box mesh appear reversed,
+            // and the flip makes the text read correctly.
+            newRenderTarget = new RenderTarget2D(graphicsDevice, width, height, false, SurfaceFormat.Color, DepthFormat.Depth24Stencil8);
+            graphicsDevice.SetRenderTarget(newRenderTarget);
 
             graphicsDevice.Clear(ClearOptions.Target, Color.Black, 0, 0);
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             
             spriteBatch.Draw(descriptionTexture, new Rectangle(0, 0, newRenderTarget.Width, newRenderTarget.Height), null, Color.White, 0, Vector2.Zero, SpriteEffects.FlipHorizontally, 0);
 
             spriteBatch.End();
 
-            graphicsDevice.SetRenderTarget(0, lastRenderTarget as RenderTarget2D);
+            graphicsDevice.SetRenderTargets(lastRenderTarget);
 
-            descriptionTexture = newRenderTarget.GetTexture();
-
-            // The old depth buffer has to be put back, or later 3D drawing uses the 600x800
-            // buffer.
-            graphicsDevice.DepthStencilBuffer = oldDepthBuffer;
+            descriptionTexture = newRenderTarget;
         }
 
         public string GetDollars(int price)
@@ -851,32 +841,25 @@ namespace GameFinder
         /// <param name="spriteBatch"></param>
         public void CreateReverseTexture(GraphicsDevice graphicsDevice, SpriteBatch spriteBatch, int width, int height)
         {
-            var newDepthBuffer = new DepthStencilBuffer(graphicsDevice, width, height, graphicsDevice.DepthStencilBuffer.Format);
-            var oldDepthBuffer = graphicsDevice.DepthStencilBuffer;
-
-            graphicsDevice.DepthStencilBuffer = newDepthBuffer;
-
             // Initialize the render	target
-            var newRenderTarget = new RenderTarget2D(graphicsDevice, width, height, 1, graphicsDevice.DisplayMode.Format, graphicsDevice.PresentationParameters.MultiSampleType, graphicsDevice.PresentationParameters.MultiSampleQuality);
+            var newRenderTarget = new RenderTarget2D(graphicsDevice, width, height, false, SurfaceFormat.Color, DepthFormat.Depth24Stencil8);
 
             // Get the current render target
-            RenderTarget lastRenderTarget = graphicsDevice.GetRenderTarget(0);
+            RenderTargetBinding[] lastRenderTarget = graphicsDevice.GetRenderTargets();
 
             // Change the current render target
-            graphicsDevice.SetRenderTarget(0, newRenderTarget);
+            graphicsDevice.SetRenderTarget(newRenderTarget);
 
             graphicsDevice.Clear(ClearOptions.Target, Color.Black, 0, 0);
             
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             spriteBatch.Draw(Texture, new Rectangle(0, 0, width, height), null, Color.White, 0, Vector2.Zero, SpriteEffects.FlipHorizontally, 0);
 
             spriteBatch.End();
 
-            graphicsDevice.SetRenderTarget(0, lastRenderTarget as RenderTarget2D);
-            reverseTexture = newRenderTarget.GetTexture();
-
-            graphicsDevice.DepthStencilBuffer = oldDepthBuffer;
+            graphicsDevice.SetRenderTargets(lastRenderTarget);
+            reverseTexture = newRenderTarget;
         }
 
         #region A HACKETY HACK HACK

@@ -58,24 +58,18 @@ namespace GameFinder
         //Function used to generate reverse textures when needed        
         public void CreateReverseTexture(int width, int height)
         {
-            // The render target needs a depth buffer of matching size, so one is swapped in for
-            // the draw and the old one restored afterwards.
-            DepthStencilBuffer newDSB = new DepthStencilBuffer(graphicsDevice, width, height, graphicsDevice.DepthStencilBuffer.Format);
-            DepthStencilBuffer oldBuffer = graphicsDevice.DepthStencilBuffer;
-            graphicsDevice.DepthStencilBuffer = newDSB;
-
+            // The render target carries a depth buffer of matching size.
             RenderTarget2D target = new RenderTarget2D(graphicsDevice, width, height,
-                1, graphicsDevice.DisplayMode.Format, graphicsDevice.PresentationParameters.MultiSampleType,
-                graphicsDevice.PresentationParameters.MultiSampleQuality);
+                false, SurfaceFormat.Color, DepthFormat.Depth24Stencil8);
 
             // Save the current target so drawing returns to it after the mirror pass.
-            RenderTarget oldTarget = graphicsDevice.GetRenderTarget(0);
+            RenderTargetBinding[] oldTarget = graphicsDevice.GetRenderTargets();
 
-            graphicsDevice.SetRenderTarget(0, target);
+            graphicsDevice.SetRenderTarget(target);
 
             graphicsDevice.Clear(ClearOptions.Target, Color.Black, 0f, 0);
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             // The cover is drawn flipped horizontally into the new target, giving the mirrored
             // copy.
@@ -84,13 +78,11 @@ namespace GameFinder
 
             spriteBatch.End();            
 
-            // The target must be unbound before GetTexture can read its contents.
-            graphicsDevice.SetRenderTarget(0, oldTarget as RenderTarget2D);
+            // The target must be unbound before it can be drawn as a texture.
+            graphicsDevice.SetRenderTargets(oldTarget);
             
             // Callers set HaveCreatedReverseTexture themselves; this method does not.
-            reverseTexture = target.GetTexture();
-            
-            graphicsDevice.DepthStencilBuffer = oldBuffer;
+            reverseTexture = target;
         }
 
         //Function used to parse the description for game info

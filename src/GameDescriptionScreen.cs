@@ -187,7 +187,7 @@ namespace GameFinder
 
             SpriteBatch sb = ScreenManager.SpriteBatch;
 
-            sb.Begin();
+            sb.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             // The box is 450 wide, right-aligned to the safe area, and shifted by the slide-in
             // transition.

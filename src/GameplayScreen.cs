@@ -83,7 +83,7 @@ namespace GameFinder
         bool didCheckForNoButtonPrompts = false;
         int TimeSinceCheckedForButtonPrompts = 0;
         float tsscale = 1f, tsalpha = 1f, tsrot = 0f;
-        ResolveTexture2D lastFrame = null;
+        RenderTarget2D lastFrame = null;
         string posterString = "Go to menu";
         float curPosterAlpha = 0f, destPosterAlpha = 0f;
         float curBackAlpha, destBackAlpha = 1f;
@@ -156,18 +156,11 @@ namespace GameFinder
             }
         }
 
-        /// <summary>
-        /// The texture thread is aborted after the content it may still be loading into is
-        /// unloaded.
-        /// </summary>
         public override void UnloadContent()
         {
             content.Unload();
 
             base.UnloadContent();
-
-            if (TextureLoadingThread != null)
-                TextureLoadingThread.Abort();
         }
 
         /// <summary>
@@ -201,19 +194,13 @@ namespace GameFinder
             GameData.spriteBatch = spriteBatch;
 
             TextureLoadingThread = new Thread(ThreadedTextureLoading);
+            // Background threads cannot keep the process alive if the game exits while they load.
+            TextureLoadingThread.IsBackground = true;
 
             // The loading thread ends by setting loadingContentThread to null. Update treats that
             // null as the sign that loading is finished, so nothing may clear it earlier.
             loadingContentThread = new Thread(delegate()
             {
-                // If the game exits while either thread is still loading, that thread is aborted
-                // so it cannot keep the process alive.
-                ScreenManager.Game.Exiting += delegate(object a, EventArgs b)
-                {
-                    if (loadingContentThread != null) loadingContentThread.Abort();
-                    if (TextureLoadingThread != null) TextureLoadingThread.Abort();
-                };
-
                 LBtexture = content.Load<Texture2D>("xboxControllerLeftShoulder");
                 RBtexture = content.Load<Texture2D>("xboxControllerRightShoulder");
 
@@ -286,6 +273,7 @@ namespace GameFinder
             });
 
             loadingContentThread.Name = "Loading Thread";
+            loadingContentThread.IsBackground = true;
             loadingContentThread.Priority = ThreadPriority.Normal;
 
             loadingContentThread.Start();
@@ -599,7 +587,7 @@ namespace GameFinder
                         {
                             // Of all the boxes the ray hits, the one nearest the camera is picked.
                             // This stops a box behind another from being taken.
-                            Ray CursorRay = pickingComponent.CalculateCursorRay(camera.ProjectionMatrix, camera.ViewMatrix);
+                            CursorRay = pickingComponent.CalculateCursorRay(camera.ProjectionMatrix, camera.ViewMatrix);
 
                             GameBox gbToPickUp = null;
                             float minDist = float.PositiveInfinity;
@@ -942,7 +930,7 @@ namespace GameFinder
 
         void DrawNetworkSession()
         {
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             DrawOptions();
 
@@ -994,7 +982,7 @@ namespace GameFinder
         {
             ScreenManager.GraphicsDevice.Clear(Color.CornflowerBlue);
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             spriteBatch.DrawString(ScreenManager.Font, message, new Vector2(161, 161), Color.Black);
             spriteBatch.DrawString(ScreenManager.Font, message, new Vector2(160, 160), Color.White);
@@ -1073,7 +1061,7 @@ namespace GameFinder
 
                     ScreenManager.GraphicsDevice.Clear(Color.Black);
 
-                    spriteBatch.Begin();
+                    spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                     int yPos = title_safe.Bottom;
 
@@ -1113,9 +1101,15 @@ namespace GameFinder
             }
             else
             {
+                // The target is created once, at viewport size, on the first drawn frame; an unpaused
+                // frame is drawn into it and kept for use while paused.
+                if (lastFrame == null)
+                    lastFrame = new RenderTarget2D(ScreenManager.GraphicsDevice, ScreenManager.GraphicsDevice.Viewport.Width, ScreenManager.GraphicsDevice.Viewport.Height, false, SurfaceFormat.Color, DepthFormat.Depth24Stencil8);
+                if (!IsPaused)
+                    ScreenManager.GraphicsDevice.SetRenderTarget(lastFrame);
                 ScreenManager.GraphicsDevice.Clear(Color.Black);
-                spriteBatch.Begin();
-                ScreenManager.GraphicsDevice.RenderState.DepthBufferEnable = true;
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
+                ScreenManager.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
 
                 if (!IsPaused)
                 {
@@ -1302,16 +1296,11 @@ namespace GameFinder
                 }
                 ButtonPromptStringComponent.DrawString(spriteBatch, ScreenManager.Font, "[back]Menu", new Vector2(title_safe.Center.X - ScreenManager.Font.MeasureString(" Menu").X / 2, title_safe.Bottom - 60), new Color(Color.White, curBackAlpha));
                 spriteBatch.End();
-                // The resolve target is created once, at viewport size, on the first drawn frame.
-                if (lastFrame == null)
-                    lastFrame = new ResolveTexture2D(ScreenManager.GraphicsDevice, ScreenManager.GraphicsDevice.Viewport.Width, ScreenManager.GraphicsDevice.Viewport.Height, 0, ScreenManager.GraphicsDevice.DisplayMode.Format);
                 if (!IsPaused)
                 {
-                    // Resolving copies the frame into lastFrame for use while paused. The back
-                    // buffer's contents are not kept after a resolve on Xbox 360, so the frame is
-                    // drawn back from lastFrame.
-                    ScreenManager.GraphicsDevice.ResolveBackBuffer(lastFrame);
-                    spriteBatch.Begin();
+                    // The frame drawn into lastFrame is drawn to the back buffer.
+                    ScreenManager.GraphicsDevice.SetRenderTarget(null);
+                    spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                     spriteBatch.Draw((Texture2D)lastFrame, Vector2.Zero, Color.White);
                     spriteBatch.End();
                 }

@@ -168,7 +168,7 @@ namespace GameFinder
             Rectangle screenRec = ScreenManager.GraphicsDevice.Viewport.TitleSafeArea;
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             font = ScreenManager.Font;
 

@@ -436,7 +436,7 @@ namespace GameFinder
             base.Draw(gameTime);
             SpriteBatch spriteBatch = this.ScreenManager.SpriteBatch;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             // scrolly is shifted only for drawing and restored below, because Update reads it as
             // the unshifted scroll offset.
             int oldScrollY = scrolly;

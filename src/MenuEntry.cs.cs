@@ -104,8 +104,8 @@ namespace GameFinder
                                            bool isSelected, Microsoft.Xna.Framework.GameTime gameTime)
         {
             // Draw the selected entry in yellow, otherwise white.
-            Microsoft.Xna.Framework.Graphics.Color color = isSelected ? 
-                Microsoft.Xna.Framework.Graphics.Color.Yellow : Microsoft.Xna.Framework.Graphics.Color.White;
+            Microsoft.Xna.Framework.Color color = isSelected ? 
+                Microsoft.Xna.Framework.Color.Yellow : Microsoft.Xna.Framework.Color.White;
 
             double time = gameTime.TotalGameTime.TotalSeconds;
 
@@ -117,7 +117,7 @@ namespace GameFinder
             float scale = 1 + pulsate * 0.05f * selectionFade;
 
             // Modify the alpha to fade text out during transitions.
-            color = new Microsoft.Xna.Framework.Graphics.Color(color.R, color.G, color.B, screen.TransitionAlpha);
+            color = new Microsoft.Xna.Framework.Color(color.R, color.G, color.B, screen.TransitionAlpha);
 
             // Draw text, centered on the middle of each line.
             ScreenManager screenManager = screen.ScreenManager;

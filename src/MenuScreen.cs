@@ -179,7 +179,7 @@ namespace GameFinder
                 position.X += transitionOffset * 512;
 
             // Draw each menu entry in turn.
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             for (int i = 0; i < menuEntries.Count; i++)
             {
@@ -197,7 +197,7 @@ namespace GameFinder
             Vector2 titlePosition = new Vector2(533, 80);
             // Centering the origin places the title by its middle at (533, 80).
             Vector2 titleOrigin = font.MeasureString(menuTitle) / 2;
-            Color titleColor = new Color(192, 192, 192, TransitionAlpha);
+            Color titleColor = new Color(192, 192, 192, (int)TransitionAlpha);
             float titleScale = 1.25f;
 
             // The title rises up to 100 px as the screen transitions.

@@ -226,7 +226,7 @@ namespace GameFinder
             Color color = new Color((byte)255, (byte)255, (byte)255, TransitionAlpha);
 
             // Draw the background rectangle.
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             // The gradient is stretched over the text bounds plus a 32-pixel border at the sides
             // and a 16-pixel border at top and bottom.
             spriteBatch.Draw(gradientTexture, backgroundRectangle, color);

@@ -610,12 +610,9 @@ namespace GameFinder
             base.Draw(gameTime);
             ScreenManager.GraphicsDevice.Clear(Color.Black);
 
-            ScreenManager.GraphicsDevice.RenderState.AlphaBlendEnable = true;
-            ScreenManager.GraphicsDevice.RenderState.AlphaTestEnable = true;
-
             SpriteBatch batch = ScreenManager.SpriteBatch;
 
-            batch.Begin();
+            batch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             batch.Draw(background, back, new Color(Color.White, GetAlpha(1.0f)));
 
             // Shows the text while the detail view is fading in. The rating uses the current
@@ -745,7 +742,7 @@ namespace GameFinder
                     // Sampler 1 is given the blank texture for the plain batch, and the disappear
                     // texture is put back before the effect pass.
                     ScreenManager.GraphicsDevice.Textures[1] = blankTex;
-                    batch.Begin();
+                    batch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                     batch.Draw(bd.tex, bd.dest, bd.color);
 
@@ -755,23 +752,17 @@ namespace GameFinder
 
                     batch.End();
 
-                    // SaveStateMode.None lets the custom effect's render states stay while the
-                    // reflection is drawn.
-                    batch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                    // The batch draws the reflection through the custom effect.
+                    batch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, null, null, disappearEffect);
 
                     //"Disappear" effect, which is a texture slapped over the part of the cover that disappears
                     ScreenManager.GraphicsDevice.Textures[1] = disappearTex;
 
-                    disappearEffect.Begin();
-                    disappearEffect.CurrentTechnique.Passes[0].Begin();
-
                     // The reflection is flipped below the cover at 40% of the cover's alpha.
                     byte alpha = (byte)(bd.color.A * 0.4f);
 
-                    batch.Draw(bd.tex, new Rectangle(bd.dest.X, bd.dest.Y + bd.dest.Height, bd.dest.Width, bd.dest.Height), null, new Color(255, 255, 255, alpha), 0.0f, Vector2.Zero, SpriteEffects.FlipVertically, 0.0f);
+                    batch.Draw(bd.tex, new Rectangle(bd.dest.X, bd.dest.Y + bd.dest.Height, bd.dest.Width, bd.dest.Height), null, new Color(255, 255, 255, (int)alpha), 0.0f, Vector2.Zero, SpriteEffects.FlipVertically, 0.0f);
 
-                    disappearEffect.CurrentTechnique.Passes[0].End();
-                    disappearEffect.End();
                     batch.End();
                 }
 

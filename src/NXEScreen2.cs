@@ -108,7 +108,7 @@ namespace GameFinder
             // The camera sits 10 units behind the origin, so a box at Z = 2i is 10 + 2i away.
             // Beyond the far plane of 100 it is clipped, which happens past i = 45.
             Matrix view = Matrix.CreateLookAt(new Vector3(0, 0, -10.0f), Vector3.Zero, Vector3.Up);
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             int i = 0;
             foreach (GameBoxObject gamebox in gameboxes)
             {

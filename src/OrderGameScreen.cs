@@ -317,7 +317,7 @@ namespace GameFinder
 
             // Our Screen...
             SpriteBatch sp = ScreenManager.SpriteBatch;
-            sp.Begin();
+            sp.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             // drawing our window
             DrawOutlinedBox(sp, blank, dRect, 3, 6, Color.CornflowerBlue, Color.White);

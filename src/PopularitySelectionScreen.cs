@@ -378,7 +378,7 @@ namespace GameFinder
             Rectangle box = new Rectangle(safeArea.Center.X - (boxWidth / 2), safeArea.Center.Y - (boxHeight / 2), boxWidth, boxHeight);
 
                     // Draw fonts:
-                    spriteBatch.Begin();
+                    spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                     DrawOutlinedBox(spriteBatch, blank, box, 3, 6, Color.CornflowerBlue, Color.White);
 
                     // Maps rating 0..100 to 20..100 for the star renderer, truncated, e.g. 50

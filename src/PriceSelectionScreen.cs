@@ -261,7 +261,7 @@ namespace GameFinder
 
             Rectangle rectangle = new Rectangle(titlesafe.Center.X - width / 2, titlesafe.Center.Y - height / 2, width, height);
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             DrawOutlinedBox(spriteBatch, blank, rectangle, 3, 6, Color.CornflowerBlue, Color.White);
             // Rows start at Top+20 and step 80 pixels: 20, 100, 180, 260, 340. Each highlight

@@ -59,7 +59,7 @@ namespace GameFinder {
                 content = new ContentManager(ScreenManager.Game.Services, "Content");
 
             blank = content.Load<Texture2D>("black");
-            font = content.Load<SpriteFont>("loadingfont");
+            font = content.Load<SpriteFont>("LoadingFont");
             gradient = content.Load<Texture2D>("gradientbar1");
 
             // The prompts shown before this screen opened are copied here, because ReleasePrompts
@@ -197,7 +197,7 @@ namespace GameFinder {
 
 
                     DateTime dt;
-                    HighscoreComponent.Global.SetNewScore(ControllingPlayer.Value, HighscoreComponent.NameFromPlayer(ControllingPlayer.Value), actualRatingList, out dt);
+                    HighscoreComponent.Global.SetNewScore(ControllingPlayer.Value, ControllingPlayer.Value.NameFromPlayer(), actualRatingList, out dt);
 
                     // Ratings are reloaded so the new one shows up at once.
                     GameBox.LoadGameRatings();
@@ -366,7 +366,7 @@ namespace GameFinder {
             base.Draw(gameTime);
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             Rectangle safe = ScreenManager.GraphicsDevice.Viewport.TitleSafeArea;
 

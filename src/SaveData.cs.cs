@@ -39,7 +39,7 @@ namespace GameFinder
         /// </summary>
         public static void Load(PlayerIndex? controllingPlayer)
         {
-            if (StorageComponent.GetStorageState() == StorageService.StorageState.IDLE)
+            if (StorageComponent.GetStorageState() == StorageDeviceState.IsReady)
             {
                 using (StorageContainer container = StorageComponent.GetStorageDevice().OpenContainer(StorageContainerPath))
                 {
@@ -101,7 +101,7 @@ namespace GameFinder
 
         public static void Save()
         {
-            if (StorageComponent.GetStorageState() == StorageService.StorageState.IDLE)
+            if (StorageComponent.GetStorageState() == StorageDeviceState.IsReady)
             {
                 using (StorageContainer container = StorageComponent.GetStorageDevice().OpenContainer(StorageContainerPath))
                 {

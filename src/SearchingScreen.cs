@@ -165,7 +165,7 @@ namespace GameFinder {
             // For example, a safe-area centre of (640, 360) gives a 400x250 box at (440, 235).
             Rectangle textBoxRectangle = new Rectangle(titleSafeArea.Center.X - boxWidth / 2, titleSafeArea.Center.Y - boxHeight / 2, boxWidth, boxHeight);
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             DrawOutlinedBox(spriteBatch, blank, textBoxRectangle, 3, 6,Color.CornflowerBlue, Color.White);
 

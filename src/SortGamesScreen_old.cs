@@ -9,7 +9,7 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using ButtonPromptsComponent;
+using static GameFinder.ButtonPromptsComponent;
 
 namespace GameFinder
 {
@@ -821,7 +821,7 @@ namespace GameFinder
 
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             DrawOutlinedBox(spriteBatch, blank, screenRect, 3, 6, Color.CornflowerBlue, Color.White);
 

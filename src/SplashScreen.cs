@@ -141,7 +141,7 @@ namespace GameFinder
 
             SpriteBatch s = ScreenManager.SpriteBatch;
 
-            s.Begin();
+            s.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             string titleText = "Sample Studio";
             // Centres the title in the title-safe area. With the area 1152 wide at X 64 and text

@@ -60,18 +60,18 @@ namespace GameFinder
             // A new render target is created on every call, and the caller owns the returned
             // texture.
             RenderTarget2D renderTarget = new RenderTarget2D(graphicsDevice, 
-                sectionToDraw.Width, sectionToDraw.Height, 1, SurfaceFormat.Color);
+                sectionToDraw.Width, sectionToDraw.Height, false, SurfaceFormat.Color, DepthFormat.None);
 
-            graphicsDevice.SetRenderTarget(0,renderTarget);
+            graphicsDevice.SetRenderTarget(renderTarget);
 
-            graphicsDevice.Clear(Color.TransparentBlack);
+            graphicsDevice.Clear(Color.Transparent);
 
             Rectangle SourceRect = new Rectangle(0, 0, (int)(sectionToDraw.Width * (Rating * 0.01f)), sectionToDraw.Height);
 
             FullDestRect.Width = SourceRect.Width;
             FullDestRect.Height = SourceRect.Height;
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             if (ShowOutline)
             {
@@ -83,11 +83,10 @@ namespace GameFinder
 
             spriteBatch.End();
             
-            // Unbinding the target before GetTexture resolves its contents and sends drawing back
-            // to the back buffer.
-            graphicsDevice.SetRenderTarget(0,null);
+            // Unbinding the target sends drawing back to the back buffer.
+            graphicsDevice.SetRenderTarget(null);
 
-            return renderTarget.GetTexture();
+            return renderTarget;
         }
     }
 }
