@@ -102,6 +102,8 @@ namespace GameFinder
 
             disappearTex = content.Load<Texture2D>("disTex");
             disappearEffect = content.Load<Effect>("Disappear");
+            // Applying the effect binds its sampler from this parameter.
+            disappearEffect.Parameters["disTex"].SetValue(disappearTex);
 
             blankTex = content.Load<Texture2D>("blank");
 

@@ -107,20 +107,24 @@ namespace GameFinder
         {
             screen.ControllingPlayer = controllingPlayer;
             screen.ScreenManager = this;
+            screen.IsExiting = false;
 
             if (contentLoaded)
                 screen.LoadContent();
 
-            screens.Add(screen);
+            // A screen that removed itself while loading does not join.
+            if (!screen.IsExiting)
+                screens.Add(screen);
         }
 
         /// <summary>
         /// Takes the screen off the stack at once, with no transition, and unloads it. A screen
-        /// not on the stack is ignored.
+        /// not on the stack is only marked exiting.
         /// </summary>
         public void RemoveScreen(GameScreen screen)
         {
             screensToUpdate.Remove(screen);
+            screen.IsExiting = true;
 
             if (screens.Remove(screen) && contentLoaded)
                 screen.UnloadContent();

@@ -2,8 +2,8 @@
 // PlayerIndex.One. It is an SDL virtual game controller (SDL 2.24 or later; older SDL: no pad) made in
 // MonoGame's own SDL before Program.Main runs, and fed from the window's key events.
 //
-//   Left stick    W A S D          Left stick click    Left Shift
-//   Right stick   I J K L          Right stick click   Right Shift
+//   Left stick    W A S D          Left stick click    F
+//   Right stick   I J K L          Right stick click   H
 //   D-pad         arrow keys       A / B / X / Y       Enter / Backspace / X / Y
 //   LB / RB       Q / E            LT / RT             Z / C
 //   Start         Space            Back                Escape
@@ -49,7 +49,7 @@ namespace GameFinder
         static readonly Buttons[] buttons = { Buttons.A, Buttons.B, Buttons.X, Buttons.Y, Buttons.Back,
             Buttons.BigButton, Buttons.Start, Buttons.LeftStick, Buttons.RightStick, Buttons.LeftShoulder,
             Buttons.RightShoulder, Buttons.DPadUp, Buttons.DPadDown, Buttons.DPadLeft, Buttons.DPadRight };
-        static readonly int[] keys = { 40, 42, 27, 28, 41, 74, 44, 225, 229, 20, 8, 82, 81, 80, 79,
+        static readonly int[] keys = { 40, 42, 27, 28, 41, 74, 44, 9, 11, 20, 8, 82, 81, 80, 79,
             4, 7, 26, 22, 13, 15, 12, 14, 29, 6 };
         static readonly float[] value = new float[25];
         static readonly long[] downAt = new long[25];
