@@ -104,8 +104,19 @@ namespace GameFinder.Tests
         }
     }
 
-    public class SortGamesTests
+    public class SortGamesTests : IDisposable
     {
+        // The running game's lists and shelves are put back after each test.
+        readonly List<GameBox> savedList = GameBox.GameBoxList, savedCurrent = GameBox.CurrentGameBoxList;
+
+        public void Dispose()
+        {
+            GameBox.GameBoxList = savedList;
+            GameBox.CurrentGameBoxList = savedCurrent;
+            Bookcase.ResetRacks();
+            Bookcase.FillRacks(savedCurrent);
+        }
+
         static GameBox Game(int id, string title, string creator, string genre, int price, int rating, HDResoluton hd, int players)
         {
             GameBox box = new GameBox(id);
