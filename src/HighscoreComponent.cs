@@ -108,16 +108,13 @@ namespace GameFinder
         public void RemoveDuplicatesFromUserRatings(ref List<UserRating> ratings)
         {
             List<UserRating> kept = new List<UserRating>();
-            lock (highscores)
+            foreach (UserRating r in ratings)
             {
-                foreach (UserRating r in ratings)
-                {
-                    int i = kept.FindIndex(delegate(UserRating k) { return k.gameTitle == r.gameTitle; });
-                    if (i < 0)
-                        kept.Add(r);
-                    else if (r.timeSubmitted >= kept[i].timeSubmitted)
-                        kept[i] = r;
-                }
+                int i = kept.FindIndex(delegate(UserRating k) { return k.gameTitle == r.gameTitle; });
+                if (i < 0)
+                    kept.Add(r);
+                else if (r.timeSubmitted >= kept[i].timeSubmitted)
+                    kept[i] = r;
             }
             ratings = kept;
         }
