@@ -126,18 +126,11 @@ namespace GameFinder
             {
                 // Walking ignores pitch, so looking up or down does not slow the player.
                 Matrix turn = Matrix.CreateRotationY(yaw);
-                Vector3 step = (turn.Right * velocity.X + turn.Forward * velocity.Z) * dt;
+                Vector3 previous = Position;
+                Position += (turn.Right * velocity.X + turn.Forward * velocity.Z) * dt;
+                Position.Y = EyeHeightStanding;
 
-                // Collision only sees a bookcase within the camera's radius of its stop line, so
-                // a long frame is walked in steps of under half a unit.
-                int steps = (int)(step.Length() * 2) + 1;
-                for (int i = 0; i < steps; i++)
-                {
-                    Vector3 previous = Position;
-                    Position += step / steps;
-                    Position.Y = EyeHeightStanding;
-                    Collision.UpdateCamera(ref Position, previous);
-                }
+                Collision.UpdateCamera(ref Position, previous);
 
                 // The side walls are the room's X bounds, the front and back walls its Z bounds.
                 Position.X = MathHelper.Clamp(Position.X, Environment.Matrix_Right.Translation.X + WallMargin, Environment.Matrix_Left.Translation.X - WallMargin);

@@ -131,6 +131,9 @@ namespace GameFinder
             int height = (GameBox.CurrentGameBoxList.Count+5) * (BoxHeight + gap);
             scrollBar = new ScrollBar(new Rectangle(safeRect.X, safeRect.Y, 15, safeRect.Height), height, blank);
             scrollBar.Color_Background = Color.Gray;
+            // The bar starts on the selected game, as Update takes the scroll from it.
+            scrollBar.Scroll(MenuSelection * (BoxHeight + gap) * (float)scrollBar.ScrollBarMaxPos / (height - safeRect.Height));
+            scrolly = scrollBar.Offset;
             prevNumGames = GameBox.CurrentGameBoxList.Count;
 
             TimeSinceStart = Environment.TickCount;

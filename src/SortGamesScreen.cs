@@ -179,7 +179,9 @@ namespace GameFinder
                 if (keyboardResult != null && keyboardResult.IsCompleted)
                 {
                     string result = Guide.EndShowKeyboardInput(keyboardResult);
-                    SearchTerms = result;
+                    // A cancelled keyboard gives null and keeps the terms.
+                    if (result != null)
+                        SearchTerms = result;
                     keyboardResult = null;
                 }
 

@@ -14,7 +14,8 @@ namespace GameFinder.Tests
     /// Runs the real program frame by frame under Xvfb, with the stand-in pad as player one. One game
     /// serves the whole test run (a second one in the process throws in ReviewRatings.Init, and
     /// Collision.Init and the static lists are once-only); tests call ToStore first. The game runs with
-    /// a variable time step, so a frame is one Update and one Draw and a one-frame tap reaches one Update.
+    /// its fixed time step with no catching up, so a frame is one Update of 1/60 s and one Draw, and a
+    /// one-frame tap reaches one Update.
     /// </summary>
     static class GameDriver
     {
@@ -105,7 +106,7 @@ namespace GameFinder.Tests
         {
             System.Environment.SetEnvironmentVariable("GAMEFINDER_STORAGE", System.IO.Directory.CreateTempSubdirectory("gamefinder-tests").FullName);
             game = new NetworkStateManagementGame();
-            game.IsFixedTimeStep = false;
+            game.MaxElapsedTime = game.TargetElapsedTime;
             screenManager = (ScreenManager)typeof(NetworkStateManagementGame).GetField("screenManager", Any).GetValue(game);
             platform = typeof(Game).GetField("Platform", Any).GetValue(game);
             pumpEvents = platform.GetType().GetMethod("SdlRunLoop", Any);
