@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -20,6 +21,10 @@ namespace GameFinder
         {
             text = exception.ToString();
             Console.Error.WriteLine(text);
+
+            // MonoGame DesktopGL deletes a disposed game's GL context from the next game's loop, after
+            // SDL_Quit: that crashes. The context went with SDL, so the failed game's is dropped.
+            ((System.Collections.IList)typeof(GraphicsDevice).GetField("_disposeContexts", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 
             GraphicsDeviceManager graphics = new GraphicsDeviceManager(this);
             graphics.PreferredBackBufferWidth = 1280;

@@ -1,5 +1,8 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Text;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -61,6 +64,47 @@ namespace GameFinder.Tests
                 GameDriver.Wait(0.6);
                 GameDriver.Tap(Buttons.B);
                 GameDriver.RunUntil(() => GameDriver.Screens.Length == 1 && !store.IsPaused, 5, "B to go back to the store from " + expected.Name);
+            }
+        }
+
+        [Fact]
+        public void CrashScreenStaysUntilEscapeThenEndsWithZero()
+        {
+            // A copy of the program without the splash texture: loading throws, Program.Main shows
+            // the crash game (a second Game in the process), which stays until Escape (Back).
+            string dir = Directory.CreateTempSubdirectory("gamefinder-crash").FullName;
+            foreach (string file in Directory.GetFiles(AppContext.BaseDirectory, "*", SearchOption.AllDirectories))
+            {
+                string copy = Path.Combine(dir, Path.GetRelativePath(AppContext.BaseDirectory, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            File.Delete(Path.Combine(dir, "Content", "splash.xnb"));
+            ProcessStartInfo start = new ProcessStartInfo("dotnet", "GameFinder.dll") { WorkingDirectory = dir, RedirectStandardError = true };
+            start.Environment["GAMEFINDER_STORAGE"] = Path.Combine(dir, "storage");
+            StringBuilder error = new StringBuilder();
+            using (Process program = Process.Start(start))
+            {
+                try
+                {
+                    program.ErrorDataReceived += (sender, e) => { lock (error) error.AppendLine(e.Data); };
+                    program.BeginErrorReadLine();
+                    Stopwatch clock = Stopwatch.StartNew();
+                    while (!error.ToString().Contains("ContentLoadException") && clock.Elapsed.TotalSeconds < 30 && !program.HasExited)
+                        System.Threading.Thread.Sleep(100);
+                    System.Threading.Thread.Sleep(5000);
+                    Assert.False(program.HasExited, "ended with " + (program.HasExited ? program.ExitCode : 0) + ": " + error);
+                    Assert.Contains("Could not load splash", error.ToString());
+
+                    Process.Start("xdotool", "search --sync --pid " + program.Id + " --name GameFinder windowfocus --sync keydown Escape").WaitForExit();
+                    Assert.True(program.WaitForExit(10000), "still running after Escape");
+                    Assert.Equal(0, program.ExitCode);
+                }
+                finally
+                {
+                    if (!program.HasExited)
+                        program.Kill();
+                }
             }
         }
     }
