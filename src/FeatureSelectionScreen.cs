@@ -589,8 +589,7 @@ namespace GameFinder
                     ExitScreen();
                 }
 
-                // Cancel writes the same values back to the sort screen as Accept, so changes made
-                // here are kept either way.
+                // Cancel leaves the sort screen's values as they were.
                 if (gamePadState.IsButtonDown(Buttons.B)) //cancel
                 {
                     foreach (GameScreen gs in ScreenManager.GetScreens())
@@ -617,18 +616,6 @@ namespace GameFinder
                         {
                             var sgs = gs as SortGamesScreen;
                             sgs.TimeSinceStart = Environment.TickCount;
-                            sgs.Features_MaxCoOp = GetValue(MenuItemTag.MaxCoOp);
-                            sgs.Features_MaxHD = GetValue(MenuItemTag.MaxHD);
-                            sgs.Features_MaxLIVE = GetValue(MenuItemTag.MaxLIVE);
-                            sgs.Features_MaxLIVECoOp = GetValue(MenuItemTag.MaxLIVECoOp);
-                            sgs.Features_MaxPlayers = GetValue(MenuItemTag.MaxPlayers);
-                            sgs.Features_MaxSysLink = GetValue(MenuItemTag.MaxSysLink);
-                            sgs.Features_MinCoOp = GetValue(MenuItemTag.MinCoOp);
-                            sgs.Features_MinHD = GetValue(MenuItemTag.MinHD);
-                            sgs.Features_MinLIVE = GetValue(MenuItemTag.MinLIVE);
-                            sgs.Features_MinLIVECoOp = GetValue(MenuItemTag.MinLIVECoOp);
-                            sgs.Features_MinPlayers = GetValue(MenuItemTag.MinPlayers);
-                            sgs.Features_MinSysLink = GetValue(MenuItemTag.MinSysLink);
                         }
 
                         if (gs is NXEScreen)

@@ -137,6 +137,14 @@ namespace GameFinder
             blank = content.Load<Texture2D>("blank");
         }
 
+        // Gives back the prompts LoadContent saved.
+        public override void UnloadContent()
+        {
+            base.UnloadContent();
+            foreach (ButtonPromptsComponent.Button button in prevButtons)
+                ScreenManager.buttonComponent.AddPrompt(button);
+        }
+
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
             base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);

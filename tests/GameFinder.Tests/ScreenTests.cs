@@ -180,6 +180,46 @@ namespace GameFinder.Tests
         }
 
         [Fact]
+        public void SortScreenGivesBackThePromptsOnceEach()
+        {
+            // The sort screen (RB) hides the prompts below it; B gives them back, none doubled: in
+            // the store, the list (Start) and the carousel (LB in the list).
+            List<string> SortAndBack<T>() where T : GameScreen
+            {
+                Press<SortGamesScreen>(Buttons.RightShoulder);
+                Press<T>(Buttons.B);
+                Wait(1);
+                List<string> prompts = Manager.buttonComponent.buttonList.Select(b => b.text).OrderBy(t => t).ToList();
+                Assert.Equal(prompts.Distinct(), prompts);
+                return prompts;
+            }
+            Assert.Equal(6, SortAndBack<GameplayScreen>().Count);
+            Press<MainGameMenuScreen>(Buttons.Start);
+            Assert.NotEmpty(SortAndBack<MainGameMenuScreen>());
+            Press<NXEScreen>(Buttons.LeftShoulder);
+            Assert.Equal(new[] { "All Reviews", "Back", "Details", "Review" }, SortAndBack<NXEScreen>());
+        }
+
+        [Fact]
+        public void FeaturesCancelLeavesTheSortValuesAndAcceptKeepsThem()
+        {
+            // Features is the third row; down once is Minimum players, A edits it, up raises it to 2.
+            Press<SortGamesScreen>(Buttons.RightShoulder);
+            Tap(Buttons.DPadDown);
+            Tap(Buttons.DPadDown);
+            SortGamesScreen sort = Find<SortGamesScreen>();
+            foreach (Buttons close in new[] { Buttons.B, Buttons.X })
+            {
+                Press<FeatureSelectionScreen>(Buttons.A);
+                Tap(Buttons.DPadDown);
+                Tap(Buttons.A);
+                Tap(Buttons.DPadUp);
+                Press<SortGamesScreen>(close);
+                Assert.Equal(close == Buttons.B ? 1 : 2, sort.Features_MinPlayers);
+            }
+        }
+
+        [Fact]
         public void KeywordSearchKeepsTheTypedWord()
         {
             // Up from the first row wraps to Keyword. A word nothing has: "No matches", the shown
