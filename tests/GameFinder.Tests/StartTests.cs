@@ -83,6 +83,7 @@ namespace GameFinder.Tests
             ProcessStartInfo start = new ProcessStartInfo("dotnet", "GameFinder.dll") { WorkingDirectory = dir, RedirectStandardError = true };
             start.Environment["GAMEFINDER_STORAGE"] = Path.Combine(dir, "storage");
             StringBuilder error = new StringBuilder();
+            Func<string> errorText = () => { lock (error) return error.ToString(); };
             using (Process program = Process.Start(start))
             {
                 try
@@ -90,11 +91,11 @@ namespace GameFinder.Tests
                     program.ErrorDataReceived += (sender, e) => { lock (error) error.AppendLine(e.Data); };
                     program.BeginErrorReadLine();
                     Stopwatch clock = Stopwatch.StartNew();
-                    while (!error.ToString().Contains("ContentLoadException") && clock.Elapsed.TotalSeconds < 30 && !program.HasExited)
+                    while (!errorText().Contains("ContentLoadException") && clock.Elapsed.TotalSeconds < 30 && !program.HasExited)
                         System.Threading.Thread.Sleep(100);
                     System.Threading.Thread.Sleep(5000);
-                    Assert.False(program.HasExited, "ended with " + (program.HasExited ? program.ExitCode : 0) + ": " + error);
-                    Assert.Contains("Could not load splash", error.ToString());
+                    Assert.False(program.HasExited, "ended with " + (program.HasExited ? program.ExitCode : 0) + ": " + errorText());
+                    Assert.Contains("Could not load splash", errorText());
 
                     Process.Start("xdotool", "search --sync --pid " + program.Id + " --name GameFinder windowfocus --sync keydown Escape").WaitForExit();
                     Assert.True(program.WaitForExit(10000), "still running after Escape");
@@ -104,6 +105,8 @@ namespace GameFinder.Tests
                 {
                     if (!program.HasExited)
                         program.Kill();
+                    program.WaitForExit();
+                    Directory.Delete(dir, true);
                 }
             }
         }
