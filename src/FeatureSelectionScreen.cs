@@ -506,6 +506,12 @@ namespace GameFinder
 
         #region Update and Draw
 
+        public override void UnloadContent()
+        {
+            base.UnloadContent();
+            content.Unload();
+        }
+
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
             base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);

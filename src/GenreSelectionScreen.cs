@@ -427,6 +427,12 @@ namespace GameFinder
             return genres;
         }
 
+        public override void UnloadContent()
+        {
+            base.UnloadContent();
+            content.Unload();
+        }
+
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
             base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);

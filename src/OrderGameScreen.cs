@@ -182,6 +182,12 @@ namespace GameFinder
         }
 
 
+        public override void UnloadContent()
+        {
+            base.UnloadContent();
+            content.Unload();
+        }
+
         #endregion
 
         #region Update and Handle Input

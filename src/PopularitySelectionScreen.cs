@@ -136,6 +136,12 @@ namespace GameFinder
                 maxPopularity = 100;
         }
 
+        public override void UnloadContent()
+        {
+            base.UnloadContent();
+            content.Unload();
+        }
+
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
             base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);

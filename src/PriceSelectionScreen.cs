@@ -123,6 +123,12 @@ namespace GameFinder
             }
         }
 
+        public override void UnloadContent()
+        {
+            base.UnloadContent();
+            content.Unload();
+        }
+
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
             base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);

@@ -67,6 +67,11 @@ namespace GameFinder {
             TimeSinceStart = Environment.TickCount;
         }
 
+        public override void UnloadContent() {
+            base.UnloadContent();
+            content.Unload();
+        }
+
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen) {
             base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
 
@@ -200,8 +205,8 @@ namespace GameFinder {
                     buttonPromptAlpha = 1.0f;
                 }
 
-                if (buttonPromptAlpha > TransitionAlpha) {
-                    buttonPromptAlpha = TransitionAlpha;
+                if (buttonPromptAlpha > TransitionAlpha / 255f) {
+                    buttonPromptAlpha = TransitionAlpha / 255f;
                 }
             }
             ButtonPromptStringComponent.DrawString(spriteBatch, ScreenManager.Font, "[a]Continue", new Vector2(titleSafeArea.Center.X - ScreenManager.Font.MeasureString(" Continue").X / 2, textBoxRectangle.Bottom - 60), new Color(Color.White, buttonPromptAlpha));

@@ -141,6 +141,7 @@ namespace GameFinder
         public override void UnloadContent()
         {
             base.UnloadContent();
+            content.Unload();
             foreach (ButtonPromptsComponent.Button button in prevButtons)
                 ScreenManager.buttonComponent.AddPrompt(button);
         }
@@ -474,8 +475,7 @@ namespace GameFinder
         void DrawOutlinedString(SpriteBatch spriteBatch, SpriteFont font, string text, Vector2 position, Color textColor, Color backColor)
         {
             // The shade is drawn 1 px down and right before the text, so the text sits on top of
-            // it.
-            position += TransitionCurrentPosition;
+            // it. Callers have added the transition offset.
 
             Vector2 shadePos = position;
             shadePos.X += 1;

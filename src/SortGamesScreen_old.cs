@@ -422,7 +422,8 @@ namespace GameFinder
         /// </summary>
         void SortGames()
         {
-            GetSelectedGenres();
+            // This screen offers no 80 or 240 point choice, so those prices stay in.
+            GameBoxHolderForSortData.SetData(IndexOfSortMethodToUse_Reversed, IndexOfSortMethodToUse, SearchTerms, GetSelectedGenres(), GetValue(MenuItemTag.MinHD), GetValue(MenuItemTag.MaxHD), GetValue(MenuItemTag.MinPlayers), GetValue(MenuItemTag.MaxPlayers), GetValue(MenuItemTag.MinCoOp), GetValue(MenuItemTag.MaxCoOp), GetValue(MenuItemTag.MinSysLink), GetValue(MenuItemTag.MaxSysLink), GetValue(MenuItemTag.MinLIVE), GetValue(MenuItemTag.MaxLIVE), GetValue(MenuItemTag.MinLIVECoOp), GetValue(MenuItemTag.MaxLIVECoOp), GetValue(MenuItemTag.MinPop), GetValue(MenuItemTag.MaxPop), true, GetSelection(MenuItemTag.Price200), true, GetSelection(MenuItemTag.Price400), GetSelection(MenuItemTag.Price800));
             // The flag is set before SearchingScreen is pushed, so that screen sees it from its
             // first update.
             GameBoxHolderForSortData.IsAvailable = true;
@@ -540,6 +541,7 @@ namespace GameFinder
         public override void UnloadContent()
         {
             base.UnloadContent();
+            content.Unload();
             foreach (Button button in prevButtons)
             {
                 ScreenManager.buttonComponent.AddPrompt(button);
@@ -666,14 +668,15 @@ namespace GameFinder
                     WaitingForKeyboard = false;
                 }
                 
-                // Polled each frame. The entered string replaces SearchTerms, and the result is
-                // cleared so it is ended only once.
+                // Polled each frame. The entered string replaces SearchTerms (a cancelled
+                // keyboard gives null and keeps them), and the result is cleared so it is ended
+                // only once.
                 if (keyboardResult != null && keyboardResult.IsCompleted)
                 {
                     string keyboardString = Guide.EndShowKeyboardInput(keyboardResult);
                     foreach (MenuItem mi in menuItems)
                     {
-                        if (mi.menuItemTag == MenuItemTag.TextSearch)
+                        if (mi.menuItemTag == MenuItemTag.TextSearch && keyboardString != null)
                         {
                             SearchTerms = keyboardString;
                             break;
