@@ -279,6 +279,8 @@ namespace GameFinder
                         if (collideDir == Vector2.Zero)
                             collideDir = new Vector2(-1f, -1f);
 
+                        collideDir.Normalize();
+
                         return true;
                     }
                 }
@@ -294,6 +296,8 @@ namespace GameFinder
 
                         if (collideDir == Vector2.Zero)
                             collideDir = new Vector2(-1f, 1f);
+
+                        collideDir.Normalize();
 
                         return true;
                     }

@@ -286,10 +286,9 @@ namespace GameFinder
                 HighscoreComponent.Global.RemoveDuplicatesFromUserRatings(ref item.userRatings);
             }
 
-            // Only games in CurrentGameBoxList get ratings, so whatever is not in the current
-            // filtered list keeps its old GlobalRating, and the popularity filter in SortGames
-            // reads that value.
-            foreach (var item in CurrentGameBoxList)
+            // Every game gets its ratings, shown or not, as the popularity filter in SortGames
+            // reads them all.
+            foreach (var item in GameBoxList)
             {
                 item.GlobalNumberOfRatings = 0;
                 item.GlobalRating = 50;
@@ -361,9 +360,10 @@ namespace GameFinder
         public static void SortGames(bool def)
         {
             // Clear runs first on the old current list, and after that the current list becomes
-            // the full GameBoxList itself rather than a copy. If the current list was already
-            // GameBoxList, this empties every game.
-            CurrentGameBoxList.Clear();
+            // the full GameBoxList itself rather than a copy. If the current list already is
+            // GameBoxList, it is left as it is.
+            if (CurrentGameBoxList != GameBoxList)
+                CurrentGameBoxList.Clear();
             CurrentGameBoxList = GameBoxList;
             Bookcase.ResetRacks();
             Bookcase.FillRacks(CurrentGameBoxList);
@@ -736,6 +736,8 @@ namespace GameFinder
 
             graphicsDevice.SetRenderTargets(lastRenderTarget);
 
+            // The first target was only the mirror pass's source.
+            descriptionTexture.Dispose();
             descriptionTexture = newRenderTarget;
         }
 

@@ -39,6 +39,8 @@ namespace GameFinder
         private PickingComponent pickingComponent;
         private int Total_Games;
         private ContentManager content;
+        // The texture thread loads box art with its own manager: ContentManager is not thread-safe.
+        private ContentManager textureContent;
         private SpriteBatch spriteBatch;
         private NetworkSession networkSession;
         private PacketWriter packetWriter = new PacketWriter();
@@ -62,13 +64,15 @@ namespace GameFinder
         int min = -1;
         Texture2D lockTexture;
         private Thread TextureLoadingThread = null;
+        // Set when the screen unloads; the texture thread loads no more box art after it.
+        volatile bool textureLoadingStopped = false;
         bool StartedInTrialMode = false;
         List<GameBoxTextureBuffer> gameBoxTextureBufferList = new List<GameBoxTextureBuffer>();
         Poster NXEPoster, GameMenuPoster;
         public bool IsPaused = false;
         public bool HaveStarted = false;
         bool CrosshairOnBox = false;
-        bool prevIsActive = true;
+        bool prevIsActive = false;
         bool haveStartedNewGameCount = false;
         int TimeSinceStartedFullGame = 0;
         bool HaveShownFullGameRestartMsg = false;
@@ -131,7 +135,7 @@ namespace GameFinder
             int nFolderNameLength = 0;
                 nFolderNameLength = (content.RootDirectory + "\\" + folderName).Length;
 
-            for (int i = 0; i < GameBox.GameBoxList.Count; i++)
+            for (int i = 0; i < GameBox.GameBoxList.Count && !textureLoadingStopped; i++)
             {
                 string titleOfGame = GameBox.GameBoxList[i].gameData.UrlTitle;
                 GameBoxTextureBuffer textureBuffer = new GameBoxTextureBuffer();
@@ -140,7 +144,7 @@ namespace GameFinder
                 // Locked boxes get the shared lock texture and no box art is loaded for them.
                 if (GameBox.GameBoxList[i].Locked == false)
                 {
-                    textureBuffer.texture = content.Load<Texture2D>(folderName + "\\" + titleOfGame + "\\boxart");
+                    textureBuffer.texture = textureContent.Load<Texture2D>(folderName + "\\" + titleOfGame + "\\boxart");
                 }
                 else
                 {
@@ -158,7 +162,9 @@ namespace GameFinder
 
         public override void UnloadContent()
         {
+            textureLoadingStopped = true;
             content.Unload();
+            textureContent.Unload();
 
             base.UnloadContent();
         }
@@ -174,6 +180,8 @@ namespace GameFinder
 
             if (content == null)
                 content = new ContentManager(ScreenManager.Game.Services, "Content");
+            if (textureContent == null)
+                textureContent = new ContentManager(ScreenManager.Game.Services, "Content");
 
             // The Tell a Friend prompt starts TAFPositionOffset pixels above its resting place, so
             // it can slide in.
@@ -631,6 +639,8 @@ namespace GameFinder
                                 gb.YRot = GameBox.MinRotation;
                                 gb.ShowDescTexture = false;
                                 gb.IsPickedUp = false;
+                                if (gb.descriptionTexture != null)
+                                    gb.descriptionTexture.Dispose();
                                 gb.descriptionTexture = null;
                             }
                         }

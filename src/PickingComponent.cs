@@ -57,15 +57,15 @@ namespace GameFinder
         }
 
         /// <summary>
-        /// TransformNormal ignores translation, so only scale and rotation affect the radius. The
-        /// largest axis is used as the new radius.
+        /// Translation does not affect the radius: it is scaled by the longest of the transform's
+        /// axes, whatever the rotation.
         /// </summary>
         BoundingSphere TransformBoundingSphere(BoundingSphere sphere, Matrix transform)
         {
             BoundingSphere transformedSphere;
 
             Vector3 scale = new Vector3(sphere.Radius, sphere.Radius, sphere.Radius);
-            scale = Vector3.TransformNormal(scale, transform);
+            scale *= new Vector3(transform.Right.Length(), transform.Up.Length(), transform.Backward.Length());
             transformedSphere.Radius = Math.Max(scale.X, Math.Max(scale.Y, scale.Z));
             transformedSphere.Center = Vector3.Transform(sphere.Center, transform);
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 using static GameFinder.Tests.GameDriver;
@@ -95,14 +96,20 @@ namespace GameFinder.Tests
             Assert.Same(games[index + 1].gameData, description.gameData);
         }
 
+        // A picks up the box under the crosshair: the shown game at index.
+        static GameBox PickUp(int index)
+        {
+            Game.Components.OfType<FirstPersonCamera>().First().LookAt(GameBox.CurrentGameBoxList[index].Position);
+            Wait(0.2);
+            Tap(Buttons.A);
+            return GameBox.CurrentGameBoxList.Single(b => b.IsPickedUp);
+        }
+
         [Fact]
         public void GameListOpensOnTheHeldGame()
         {
-            // A picks up the box under the crosshair; Start opens the list on it; B, A put it back.
-            Game.Components.OfType<FirstPersonCamera>().First().LookAt(GameBox.CurrentGameBoxList[10].Position);
-            Wait(0.2);
-            Tap(Buttons.A);
-            GameBox held = GameBox.CurrentGameBoxList.Single(b => b.IsPickedUp);
+            // Start opens the list on the held box; B, A put it back.
+            GameBox held = PickUp(10);
             Press<MainGameMenuScreen>(Buttons.Start);
             GameData_XML described = Find<GameDescriptionScreen>().gameData;
             Tap(Buttons.B);
@@ -111,6 +118,21 @@ namespace GameFinder.Tests
             Tap(Buttons.A);
             Assert.False(held.IsPickedUp);
             Assert.Equal(held.gameData.Title, described.Title);
+        }
+
+        [Fact]
+        public void TurnedBoxShowsItsDescriptionUntilPutDown()
+        {
+            // B turns the held box to its description; A puts it down, and the description's
+            // target goes with it.
+            GameBox held = PickUp(12);
+            Tap(Buttons.B);
+            RunUntil(() => held.ShowDescTexture && held.descriptionTexture != null, 5, "the description side");
+            Texture2D description = held.descriptionTexture;
+            Assert.False(description.IsDisposed);
+            Tap(Buttons.A);
+            Assert.False(held.IsPickedUp);
+            Assert.True(description.IsDisposed);
         }
 
         [Fact]
