@@ -114,6 +114,7 @@ namespace GameFinder
         public override void UnloadContent()
         {
             base.UnloadContent();
+            content.Unload();
             foreach (GameScreen screen in ScreenManager.GetScreens())
             {
                 if (screen is GameDescriptionScreen)
@@ -152,9 +153,9 @@ namespace GameFinder
                     return;
                 }
                 if (scrolly > 250) scrolly = 250;
-                // Lower limit grows with the list. For example, 20 reviews at 30-pixel line
-                // spacing give -(600) - 200 = -800.
-                if (scrolly < -(reviews.Count * ScreenManager.Font.LineSpacing) - 200) scrolly = -(reviews.Count * ScreenManager.Font.LineSpacing) - 200;
+                // Lower limit grows with the list, keeping the last row in the box. For example,
+                // 20 reviews at 30-pixel line spacing give -(600) + 200 = -400.
+                if (scrolly < -(reviews.Count * ScreenManager.Font.LineSpacing) + 200) scrolly = -(reviews.Count * ScreenManager.Font.LineSpacing) + 200;
             }
         }
 
@@ -192,11 +193,10 @@ namespace GameFinder
                 }
                 if (alpha < 0f) alpha = 0f;
                 if (alpha > 1f) alpha = 1f;
-                // Visibility is tested before the transition offset is added, so sliding does not
-                // change which rows are drawn.
+                // Visibility is tested before DrawOutlinedString adds the transition offset, so
+                // sliding does not change which rows are drawn.
                 if (drawy > drawRect.Y && drawy < drawRect.Y + drawRect.Height)
                 {
-                    drawy += (int)TransitionCurrentPosition.Y;
                     string write = review.owner;
                     if (!ShowName)
                     {
@@ -209,7 +209,7 @@ namespace GameFinder
             }
             if (reviews.Count == 0)
             {
-                DrawOutlinedString(spriteBatch, ScreenManager.Font, "<there are no reviews of this game yet>", new Vector2(drawRect.X + 5, drawRect.Y) + TransitionCurrentPosition, Color.White, Color.Black);
+                DrawOutlinedString(spriteBatch, ScreenManager.Font, "<there are no reviews of this game yet>", new Vector2(drawRect.X + 5, drawRect.Y), Color.White, Color.Black);
             }
             ButtonPromptStringComponent.DrawString(spriteBatch, ScreenManager.Font, "[b] Back", new Vector2(drawRect.Right - ScreenManager.Font.MeasureString("      Back").X, drawRect.Bottom - ScreenManager.Font.LineSpacing - 4 + (int)TransitionCurrentPosition.Y), new Color(Color.White, GetAlpha(1f)));
             ButtonPromptStringComponent.DrawString(spriteBatch, ScreenManager.Font, "[x] Toggle Name/Time", new Vector2(drawRect.X + 4, drawRect.Bottom - ScreenManager.Font.LineSpacing - 4 + (int)TransitionCurrentPosition.Y), new Color(Color.White, GetAlpha(1f)));

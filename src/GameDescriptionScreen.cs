@@ -32,7 +32,7 @@ namespace GameFinder
         /// Lower scroll limit, recalculated by every Draw that has game data. For example, content
         /// ending at y = 800 in a 440-high box gives 580, so scrolly cannot go below -580.
         /// </summary>
-        int lowestYpos = -100;
+        int lowestYpos = 0;
 
         public bool Enabled;
 
@@ -102,6 +102,12 @@ namespace GameFinder
             // Box and text positions are all based on this rectangle, so it must be set before the
             // first Draw.
             safeRect = ScreenManager.GraphicsDevice.Viewport.TitleSafeArea;
+        }
+
+        public override void UnloadContent()
+        {
+            base.UnloadContent();
+            content.Unload();
         }
 
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)

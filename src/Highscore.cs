@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Microsoft.Xna.Framework.Net;
 
 namespace GameFinder
@@ -170,7 +171,8 @@ namespace GameFinder
                     wr.Write(use.gameTitle);
                     wr.Write(use.Rating);
                     wr.Write(use.IsAnonymous);
-                    wr.Write(use.timeSubmitted.ToString());
+                    // The round-trip form reads the same in every culture and keeps every tick.
+                    wr.Write(use.timeSubmitted.ToString("o", CultureInfo.InvariantCulture));
                 }
             }
             catch (Exception e)
@@ -201,7 +203,7 @@ namespace GameFinder
                         us.gameTitle = rd.ReadString();
                         us.Rating = rd.ReadByte();
                         us.IsAnonymous = rd.ReadBoolean();
-                        us.timeSubmitted = DateTime.Parse(rd.ReadString());
+                        us.timeSubmitted = DateTime.Parse(rd.ReadString(), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
                         // Entries are added to whatever userRatings already holds.
                         userRatings.Add(us);
                     }

@@ -76,6 +76,8 @@ namespace GameFinder
         public override void UnloadContent()
         {
             base.UnloadContent();
+            // The NXE view, if chosen, loads anew into this manager below.
+            content.Unload();
             // The choice is applied when the screen unloads, to the first GameplayScreen found;
             // Selection 0 adds no screen and leaves gameplay unpaused, 1 and 2 pause it and open
             // the list or NXE view on top.

@@ -193,6 +193,7 @@ namespace GameFinder
         public override void UnloadContent()
         {
             base.UnloadContent();
+            content.Unload();
             this.ScreenManager.buttonComponent.ReleasePrompts(true);
 
             foreach (GameScreen screen in this.ScreenManager.GetScreens())
@@ -240,6 +241,7 @@ namespace GameFinder
             {
                     int height = (GameBox.CurrentGameBoxList.Count + 5) * (BoxHeight + gap);
                     scrollBar.HeightOfContent = height;
+                    scrollBar.Scroll(-scrollBar.ScrollBarPosition);
                     scrolly = 0;
             }
 

@@ -237,10 +237,10 @@ namespace GameFinder
             // Draw the buttons text
             if (NeedToDrawButtons)
             {
-                // Rows are placed at thirds of the message height. For a one-line message plus the
-                // added "\n\n" with LineSpacing 30, the height is 90, so A lands on the second
-                // line (Y+30) and B on the third (Y+60).
-                int Position = (int)(textPosition.Y + font.MeasureString(message).Y / 3);
+                // Rows start on the first blank line after the message text, one line apart. For
+                // a one-line message plus the added "\n\n" with LineSpacing 30, A lands on the
+                // second line (Y+30) and B on the third (Y+60).
+                int Position = (int)(textPosition.Y + font.MeasureString(message.TrimEnd('\n')).Y);
 
                 // An empty label skips its row, and the B prompt then moves up into the A row.
                 if (buttonAtext != "")
@@ -248,7 +248,7 @@ namespace GameFinder
                     ButtonPromptStringComponent.DrawString(spriteBatch, font,
                         "[a] " + buttonAtext, new Vector2(textPosition.X, Position), color);
 
-                    Position = (int)(Position + font.MeasureString(message).Y / 3);
+                    Position = Position + font.LineSpacing;
                 }
 
                 if (buttonBtext != "")

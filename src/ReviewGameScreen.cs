@@ -106,6 +106,7 @@ namespace GameFinder {
 
         public override void UnloadContent() {
             base.UnloadContent();
+            content.Unload();
         }
 
         static EventHandler<PlayerIndexEventArgs> ac;

@@ -39,6 +39,9 @@ namespace GameFinder
         {
             get //So let's say that there's 80 pixels to go through and the scroller is at 20. we need to get the offset which would be 80 * 0.25 = 20 pixels
             {           //Get the position it's at as a percentage
+                // Content that fits leaves the bar nowhere to move: no offset.
+                if (SCrollBarMaxPos <= 0)
+                    return 0;
                 float percent;
                 if (this.orientation == ScrollBarOrientation.Vertical)
                 {

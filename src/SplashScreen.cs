@@ -80,11 +80,11 @@ namespace GameFinder
                 bool go = false;
                 // look for any controller presses
                 
-                for (PlayerIndex index = (PlayerIndex)0; index < (PlayerIndex)3; index++)
+                for (PlayerIndex index = (PlayerIndex)0; index <= (PlayerIndex)3; index++)
                 {
                     GamePadState state = GamePad.GetState(index);
 
-                    if (state.IsButtonDown(Buttons.A) || state.IsButtonDown(Buttons.A)  ||
+                    if (state.IsButtonDown(Buttons.A) || state.IsButtonDown(Buttons.B)  ||
                         state.IsButtonDown( Buttons.Y) || state.IsButtonDown (Buttons.X )|| state.IsButtonDown (Buttons.Start))
                     {
                        go = true;

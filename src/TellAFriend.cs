@@ -46,11 +46,15 @@ namespace GameFinder
             curControllingPlayer = idx;
 
             // The Guide can show one dialog at a time, so while it is open the request is parked
-            // in showFriendPrompt and Update retries once it closes.
+            // in showFriendPrompt and Update retries once it closes, first opening the sign-in
+            // panel for a player not signed in to LIVE.
             if (Guide.IsVisible == false)
                 ShowMessage(idx);
             else
+            {
                 showFriendPrompt = true;
+                needToSignIn = true;
+            }
         }
 
         void ShowMessage(PlayerIndex? idx)

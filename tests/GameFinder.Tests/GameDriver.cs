@@ -140,8 +140,9 @@ namespace GameFinder.Tests
 
         /// <summary>
         /// Brings the game to the known state: start done, only the 3D store on the stack, unpaused,
-        /// its prompts shown and its input open. Screens above are exited (the interface selection
-        /// screen's choice stays the store), pad released. Camera and a held box are left as they are.
+        /// its prompts shown and its input open. Screens above are exited top first, as the program
+        /// closes them (the carousel draws with the list's content); the interface selection
+        /// screen's choice stays the store, pad released. Camera and a held box are left as they are.
         /// </summary>
         public static void ToStore()
         {
@@ -154,13 +155,13 @@ namespace GameFinder.Tests
                 if (screens.Length == 1)
                     return screens[0] is GameplayScreen && Store.HaveStarted && !Store.IsPaused && Store.ScreenState == ScreenState.Active
                         && screenManager.buttonComponent.buttonList.Count > 0 && System.Environment.TickCount > Store.TimeSinceStart + 500;
-                foreach (GameScreen screen in screens.Skip(1))
-                    if (!screen.IsExiting)
-                    {
-                        screen.ExitScreen();
-                        // Prompts of the exited screens go; the store makes its own when alone.
-                        screenManager.buttonComponent.ReleasePrompts(true);
-                    }
+                GameScreen top = screens.Last();
+                if (!top.IsExiting)
+                {
+                    top.ExitScreen();
+                    // Prompts of the exited screens go; the store makes its own when alone.
+                    screenManager.buttonComponent.ReleasePrompts(true);
+                }
                 return false;
             }, 20, "the store alone");
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using GameFinder;
 using Microsoft.Xna.Framework;
@@ -55,6 +56,29 @@ namespace GameFinder.Tests
         }
 
         [Fact]
+        public void PacketTimesReadTheSameInAnotherCulture()
+        {
+            // Written where the day comes first, read where the month does, to the tick.
+            Highscore sent = Sample();
+            sent.userRatings[0].timeSubmitted = sent.userRatings[0].timeSubmitted.AddTicks(1234567);
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            PacketWriter writer = new PacketWriter();
+            Highscore read = new Highscore();
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                sent.Write(writer);
+                CultureInfo.CurrentCulture = new CultureInfo("en-US");
+                Assert.True(read.Read(ReaderOver(writer)));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+            AssertSame(sent, read);
+        }
+
+        [Fact]
         public void MalformedFormsAreRefused()
         {
             Assert.False(new Highscore().Decode("123;only two parts"));
@@ -107,7 +131,7 @@ namespace GameFinder.Tests
     public class SortGamesTests : IDisposable
     {
         // The running game's lists and shelves are put back after each test.
-        readonly List<GameBox> savedList = GameBox.GameBoxList, savedCurrent = GameBox.CurrentGameBoxList;
+        readonly List<GameBox> savedList, savedCurrent;
 
         public void Dispose()
         {
@@ -130,14 +154,18 @@ namespace GameFinder.Tests
             return box;
         }
 
-        static List<string> Sort(int method, bool reversed, string search, List<string> genres, int minHD = 0, int maxPlayers = 4, bool price800 = true)
+        static List<string> Sort(int method, bool reversed, string search, List<string> genres, int minHD = 0, int maxPlayers = 4, bool price800 = true, int minPopularity = 0)
         {
-            GameBox.SortGames(reversed, method, search, genres, minHD, 6, 1, maxPlayers, 0, 4, 0, 31, 0, 31, 0, 31, 0, 100, true, true, true, true, price800);
+            GameBox.SortGames(reversed, method, search, genres, minHD, 6, 1, maxPlayers, 0, 4, 0, 31, 0, 31, 0, 31, minPopularity, 100, true, true, true, true, price800);
             return GameBox.CurrentGameBoxList.Select(b => b.gameData.Title).ToList();
         }
 
         public SortGamesTests()
         {
+            // The game runs first, as the ratings come from its highscores.
+            Assert.NotNull(GameDriver.Game);
+            savedList = GameBox.GameBoxList;
+            savedCurrent = GameBox.CurrentGameBoxList;
             GameBox.GameBoxList = new List<GameBox>
             {
                 Game(0, "Zap Zone", "Alpha", "Shooter", 400, 90, HDResoluton.r720p, 2),
@@ -171,6 +199,37 @@ namespace GameFinder.Tests
             Assert.Equal(new[] { "Zap Zone", "Mole Rush", "Ant Hill", "Brick Town" }, Sort(2, false, "", all));
             Assert.Equal(new[] { "Brick Town", "Ant Hill", "Mole Rush", "Zap Zone" }, Sort(2, true, "", all));
             Assert.Equal(new[] { "Brick Town", "Ant Hill", "Zap Zone", "Mole Rush" }, Sort(3, false, "", all));
+        }
+
+        [Fact]
+        public void ShowingAllGamesTwiceKeepsThemAll()
+        {
+            GameBox.SortGames(true);
+            GameBox.SortGames(true);
+            Assert.Equal(4, GameBox.GameBoxList.Count);
+            Assert.Same(GameBox.GameBoxList, GameBox.CurrentGameBoxList);
+        }
+
+        [Fact]
+        public void RatingsReloadReachGamesOutsideTheShownList()
+        {
+            // Reloaded while one game is shown, every game gets its ratings: none are stored for
+            // these titles, so all read 50 and a popularity filter from 50 keeps them all.
+            GameBox.CurrentGameBoxList = GameBox.GameBoxList.Take(1).ToList();
+            GameBox.LoadGameRatings();
+            Assert.Equal(4, Sort(0, false, "", new List<string>(Genres.list), minPopularity: 50).Count);
+        }
+    }
+
+    public class ScrollBarTests
+    {
+        [Fact]
+        public void ContentThatFitsNeverScrolls()
+        {
+            // 100 px of content in a 200 px bar, pushed down: still no offset.
+            ScrollBar bar = new ScrollBar(new Rectangle(0, 0, 15, 200), 100, null);
+            bar.Scroll(5);
+            Assert.Equal(0, bar.Offset);
         }
     }
 }
